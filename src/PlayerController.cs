@@ -85,6 +85,7 @@ public class PlayerController : MonoBehaviour
         attackAudioSource.clip = attackAudio;
 
         playerSpriteRenderer = playerCharTransform.GetComponent<SpriteRenderer>();
+        playerHatSpriteRenderer.sprite = Array.Find(GameController.instance.hats, hat => hat.name == GameController.instance.hatEquipped);
 
         // Cash the width and height for use in wallCorrection and moveSetup method every time they're called.
         colWidth = boxCol.bounds.size.x;

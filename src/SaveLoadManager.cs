@@ -14,7 +14,7 @@ public static class SaveLoadManager
     public static void save()
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = new FileStream(Application.persistentDataPath + "save.dat", FileMode.Create);
+        FileStream file = new FileStream(Path.Combine(Application.persistentDataPath, "save.dat"), FileMode.Create);
 
         bf.Serialize(file, new SaveInfo(
             GameController.instance.highscore,
@@ -28,11 +28,11 @@ public static class SaveLoadManager
 
     public static void load()
     {
-        if (File.Exists(Application.persistentDataPath + "save.dat"))
+        if (File.Exists(Path.Combine(Application.persistentDataPath, "save.dat")))
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveInfoBinder();
-            FileStream file = new FileStream(Application.persistentDataPath + "save.dat", FileMode.Open);
+            FileStream file = new FileStream(Path.Combine(Application.persistentDataPath, "save.dat"), FileMode.Open);
             SaveInfo saveInfo = (SaveInfo)bf.Deserialize(file);
             file.Close();
 

@@ -1,0 +1,5 @@
+public enum Area
+{
+    Corridor,
+    Room
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Unity's layer numbers.
+/// </summary>
+public enum Layer
+{
+    Default = 0
+}
