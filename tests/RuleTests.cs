@@ -23,8 +23,10 @@ public class RuleTests : Play
     [Fact]
     public void atAnOutwardCornerOnlyTheWallNearerTheTargetStopsIt()
     {
+        // Past the start area's top wall into the transition, whose side wall is nearer the target.
         aim(-2, 3.5f);
         near(new Vector2(-1.1f, 3.5f), arrowEnd());
+        // An inward corner: both walls stop it.
         aim(2.2f, 2.7f);
         near(new Vector2(2.1f, 2.1f), arrowEnd());
     }

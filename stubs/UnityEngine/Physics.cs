@@ -28,7 +28,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
 
     // A Dynamic body moves by its velocity each fixed step; a Kinematic one does not.
     public class Rigidbody2D : Component
