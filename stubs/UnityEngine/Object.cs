@@ -162,11 +162,7 @@ namespace UnityEngine
         public Transform parent
         {
             get => parentTransform;
-            set
-            {
-                setParent(value);
-                if (gameObject.activeInHierarchy) Host.awaken(gameObject);
-            }
+            set => setParent(value);
         }
 
         internal void setParent(Transform value)
