@@ -879,11 +879,11 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Hits while invulnerable are ignored in full, with no damage, flinch, sound or effect.
+    /// Hits while invulnerable or dead are ignored in full, with no damage, flinch, sound or effect.
     /// </summary>
     public void hit(int damage, Vector2 enemyPos, Vector2 enemyCharPos, bool spawnVFX = true)
     {
-        if (!invulnerable)
+        if (!invulnerable && !dead)
         {
             health -= damage;
             UIManager.instance.hudCanvasController.updateHealthText();

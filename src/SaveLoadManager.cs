@@ -32,9 +32,8 @@ public static class SaveLoadManager
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveInfoBinder();
-            FileStream file = new FileStream(Path.Combine(Application.persistentDataPath, "save.dat"), FileMode.Open);
+            using FileStream file = new FileStream(Path.Combine(Application.persistentDataPath, "save.dat"), FileMode.Open);
             SaveInfo saveInfo = (SaveInfo)bf.Deserialize(file);
-            file.Close();
 
             GameController.instance.highscore = saveInfo.highscore;
             GameController.instance.playSfx = saveInfo.playSfx;
