@@ -64,7 +64,7 @@ public class DoorController : MonoBehaviour {
 
     private Vector2 determineSplinterVel(Vector2 exitDir) {
         Vector2 unit;
-        float angle = (Random.Range(-splinterShootOutSpreadAngle, splinterShootOutSpreadAngle));
+        float angle = Random.Range(-splinterShootOutSpreadAngle, splinterShootOutSpreadAngle);
         if (exitDir == Vector2.up) {
             // Going up, the angle is measured from vertical, so a spread of 30 gives directions
             // from 60 to 120 degrees.

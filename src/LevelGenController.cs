@@ -60,7 +60,7 @@ public class LevelGenController : MonoBehaviour {
         probCorrEnd = probCorrEndStart;
         probTurn = probTurnStart;
         probEnemy = probEnemyStart;
-        genDir = new Vector2(0f, 1f);
+        genDir = Vector2.up;
         nextArea = Area.Corridor;
         calcModuleLength();
     }

@@ -502,7 +502,7 @@ public class PlayerController : MonoBehaviour
         if (angleInNegRange == 90)
         {
             // This variable points to the leftmost point of the player hitbox.
-            float leftPointOfPlayer = transform.position.x - (colWidth / 2);;
+            float leftPointOfPlayer = transform.position.x - (colWidth / 2);
 
             return ((leftPointOfPlayer > currHit.point.x) || (Mathf.Abs(leftPointOfPlayer - currHit.point.x) < GameController.instance.roundErrThres));
         }
@@ -912,7 +912,7 @@ public class PlayerController : MonoBehaviour
             {
                 // The impact effect appears halfway between the player's character and the enemy's
                 // character.
-                Instantiate(impactWave, (((Vector2)playerCharTransform.position + (enemyCharPos))) / 2, Quaternion.identity);
+                Instantiate(impactWave, ((Vector2)playerCharTransform.position + enemyCharPos) / 2, Quaternion.identity);
             }
         }
     }
