@@ -358,14 +358,14 @@ public class PlayerController : MonoBehaviour
         if (collisions.Length > 1)
         {
             // Set the distance and the next distances to check to be the first distance calculated.
-            float distToCheck = (collisions[0].point - origin).magnitude;
+            float shortestDist = (collisions[0].point - origin).magnitude;
             // Start at 1 due to the first element of the hit array being the first check.
             for (int i = 1; i < collisions.Length; i++)
             {
                 float nextDist = (collisions[i].point - origin).magnitude;
-                if (nextDist < distToCheck)
+                if (nextDist < shortestDist)
                 {
-                    distToCheck = nextDist;
+                    shortestDist = nextDist;
                 }
             }
 
@@ -373,10 +373,10 @@ public class PlayerController : MonoBehaviour
 
             for (int i = 0; i < collisions.Length; i++)
             {
-                float dist2check = (collisions[i].point - origin).magnitude;
+                float currDist = (collisions[i].point - origin).magnitude;
 
                 // Inputs that aren't zero can still result in getting the most reliable wall. It just takes a bit more time to accomplish.
-                if (Mathf.Abs(dist2check - distToCheck) < GameController.instance.roundErrThres)
+                if (Mathf.Abs(currDist - shortestDist) < GameController.instance.roundErrThres)
                 {
                     return collisions[i];
                 }
