@@ -1,5 +1,5 @@
-// The start: builds the scene, then reads commands from standard input, one a line, and after each
-// prints one line of what a player would see. An optional first argument seeds Random.
+// Runs the example: builds the scene, then reads commands from standard input, one a line, and
+// after each prints one line of what a player would see. An optional first argument seeds Random.
 //   click X Y   press Fire1 at screen point X Y, hold it one frame, release (aim, then dash)
 //   press X Y   hold Fire1 at screen point X Y for one frame (aim)
 //   release     release Fire1 for one frame

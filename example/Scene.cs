@@ -1,5 +1,5 @@
-// The host's part: builds in code what the Unity scene and its prefabs would hold, on the engine
-// stand-in, and plays mouse input into it one frame at a time.
+// Builds in code what the Unity scene and its prefabs would hold, on the engine stand-in, and
+// plays mouse input into it one frame at a time.
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;

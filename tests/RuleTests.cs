@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the jobs rest on, on the example's scene: the wall correction of an aim, the
+/// The rules that play rests on, on the example's scene: the wall correction of an aim, the
 /// corridor's path, the door line of an area and its count of enemies.
 /// </summary>
 public class RuleTests : Play

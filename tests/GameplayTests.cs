@@ -6,11 +6,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test a job of the game, on the example's scene. The start area is 5 tiles a side around
-/// the player at the origin, its walls' faces at 2.5, with its door at (0, 4) in a transition 3
-/// wide.
+/// What the game does, one test each, on the example's scene. The start area is 5 tiles a side
+/// around the player at the origin, its walls' faces at 2.5, with its door at (0, 4) in a
+/// transition 3 wide.
 /// </summary>
-public class JobTests : Play
+public class GameplayTests : Play
 {
     [Fact]
     public void aimDrawsAnArrowCappedAtMaxChargeDistAndStoppedByWalls()
